@@ -28,6 +28,7 @@ public class healthBar_script : MonoBehaviour {
 		// The child's X scale is health / 100, so 75 health gives 0.75.
 		transform.GetChild(0).localScale = new Vector3(health*0.01f, 1, 1);
 		playerDead=false;
+		sceneData.playerDead=false;
 	}
 	
 	// Update is called once per frame

@@ -137,8 +137,9 @@ public class menuFunction_script : MonoBehaviour {
 		hb.SendMessage ("setAlpha", 0f);
 	}
 	public void quit () {
-		// index is only set in backToMainMenu, so quitting straight from a level saves its default
-		// 0 or an older value.
+		if (lightBeam != null) {
+			index = lightBeam.GetComponent<moveLight_script> ().index;
+		}
 		PlayerPrefs.SetInt("level_index_" + Application.loadedLevel, index);
 		PlayerPrefs.SetInt("currentLevel", Application.loadedLevel);
 
@@ -181,6 +182,7 @@ public class menuFunction_script : MonoBehaviour {
 		loadLevel (1);
 	}
 	public void continueGame () {
+		loadLevel (PlayerPrefs.GetInt ("currentLevel"));
 	}
 	public void goToNextLevel () {
 		loadLevel (Application.loadedLevel + 1);

@@ -245,8 +245,9 @@ namespace UnityEngine
 			try {
 				r = mi.Invoke(m, args);
 			} catch (TargetInvocationException e) {
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				throw;
+				// As the engine does: the script's exception is logged and the frame goes on.
+				Debug.LogException(e.InnerException);
+				return;
 			}
 			IEnumerator e2 = r as IEnumerator;
 			if (e2 != null) StartCoroutine(m, e2);
@@ -294,10 +295,9 @@ namespace UnityEngine
 			bool more;
 			try {
 				more = c.routine.MoveNext();
-			} catch {
-				c.done = true;
-				coroutines.Remove(c);
-				throw;
+			} catch (Exception e) {
+				Debug.LogException(e);
+				more = false;
 			}
 			if (!more || c.done) {
 				c.done = true;
@@ -437,6 +437,7 @@ namespace UnityEngine
 		public static void Log(object message) { logs.Add(message == null ? "Null" : message.ToString()); }
 		public static void LogWarning(object message) { warnings.Add(message == null ? "Null" : message.ToString()); }
 		public static void LogError(object message) { errors.Add(message == null ? "Null" : message.ToString()); }
+		public static void LogException(Exception e) { errors.Add(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 
