@@ -153,7 +153,7 @@ namespace UnityEngine
 		static float Wrap(float a) {
 			a %= 360f;
 			if (a < 0) a += 360f;
-			if (a >= 359.9999f) a = 0;
+			if (a >= 359.9999f || a == 0) a = 0;
 			return a;
 		}
 

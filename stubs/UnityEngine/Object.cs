@@ -50,6 +50,7 @@ namespace UnityEngine
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			List<Component> pairs = new List<Component>();
 			GameObject copy = CloneTree(root, null, map, pairs);
+			copy.name = root.name + "(Clone)";
 			foreach (Component src in pairs) ((Component)map[src]).CopyFrom(src, map);
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
