@@ -19,6 +19,28 @@ static class scenes {
 		Assert.True(gameHost.until(() => anim.stateName == "player_idle", 400));
 	}
 
+	/// <summary>Walks right until the first screen crossing shows the beam, as level 1 asks.</summary>
+	public static void showBeam () {
+		Input.SetAxis("Horizontal", 1);
+		Assert.True(gameHost.until(() => beam.transform.GetChild(4).GetComponent<MeshRenderer>().enabled, 300));
+		gameHost.release();
+		gameHost.frames(40);
+	}
+
+	/// <summary>Steers to the spot of a Path node until the beam's index changes or the level ends.</summary>
+	public static void walkToNode (int node) {
+		Vector3 spot = GameObject.Find("Path").transform.GetChild(node).GetChild(0).position;
+		int from = beam.index;
+		Assert.True(gameHost.until(() => { gameHost.steer(spot); return beam.index != from || sceneData.endOfLevelReached; }, 600));
+		gameHost.release();
+	}
+
+	/// <summary>Frames until level i has loaded.</summary>
+	public static void loads (int level) {
+		Assert.True(gameHost.until(() => Application.loadedLevel == level && GameObject.Find("loadingFade") != null, 200));
+		gameHost.frame();
+	}
+
 	/// <summary>Presses a button for one frame.</summary>
 	public static void press (string button) {
 		Input.SetButton(button, true);
