@@ -37,7 +37,8 @@ static class scenes {
 
 	/// <summary>Frames until level i has loaded.</summary>
 	public static void loads (int level) {
-		Assert.True(gameHost.until(() => Application.loadedLevel == level && GameObject.Find("loadingFade") != null, 200));
+		Assert.Null(GameObject.Find("EventSystem"));
+		Assert.True(gameHost.until(() => Application.loadedLevel == level && GameObject.Find("EventSystem") != null, 200));
 		gameHost.frame();
 	}
 

@@ -461,26 +461,30 @@ namespace UnityEngine
 		Escape = 27,
 	}
 
-	/// <summary>The host sets axes, buttons and keys; a change reads as down or up for the next frame.</summary>
+	/// <summary>The host sets axes, buttons and keys; a press or release reads as down or up for the next frame.</summary>
 	public static class Input
 	{
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static readonly HashSet<string> held = new HashSet<string>();
-		static readonly HashSet<string> heldBefore = new HashSet<string>();
+		static readonly HashSet<string> downs = new HashSet<string>();
+		static readonly HashSet<string> ups = new HashSet<string>();
 		static string[] joysticks = new string[0];
 
-		internal static void Reset() { axes.Clear(); held.Clear(); heldBefore.Clear(); joysticks = new string[0]; }
-		internal static void EndFrame() { heldBefore.Clear(); heldBefore.UnionWith(held); }
+		internal static void Reset() { axes.Clear(); held.Clear(); downs.Clear(); ups.Clear(); joysticks = new string[0]; }
+		internal static void EndFrame() { downs.Clear(); ups.Clear(); }
 
 		public static void SetAxis(string name, float value) { axes[name] = value; }
-		public static void SetButton(string name, bool down) { if (down) held.Add(name); else held.Remove(name); }
+		public static void SetButton(string name, bool down) {
+			if (down && held.Add(name)) downs.Add(name);
+			if (!down && held.Remove(name)) ups.Add(name);
+		}
 		public static void SetKey(KeyCode key, bool down) { SetButton("key:" + key, down); }
 		public static void SetJoystickNames(params string[] names) { joysticks = names; }
 
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
 		public static bool GetButton(string name) { return held.Contains(name); }
-		public static bool GetButtonDown(string name) { return held.Contains(name) && !heldBefore.Contains(name); }
-		public static bool GetButtonUp(string name) { return !held.Contains(name) && heldBefore.Contains(name); }
+		public static bool GetButtonDown(string name) { return downs.Contains(name); }
+		public static bool GetButtonUp(string name) { return ups.Contains(name); }
 		public static bool GetKey(KeyCode key) { return GetButton("key:" + key); }
 		public static bool GetKeyDown(KeyCode key) { return GetButtonDown("key:" + key); }
 		public static string[] GetJoystickNames() { return joysticks; }
