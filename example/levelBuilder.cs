@@ -249,6 +249,7 @@ public static class levelBuilder {
 		cam.AddComponent<cameraFollow_script>().target = target;
 		cam.GetComponent<cameraFollow_script>().endLevelSound = new AudioClip();
 		cam.AddComponent<noCursor_Camera_script>();
+		cam.AddComponent<cameraBloom_script>();
 		return cam;
 	}
 

@@ -71,6 +71,7 @@ public class doorMat_script : MonoBehaviour {
 	}
 
 	void quake(){
+		Camera.main.SendMessage("setQuake", 2f);
 	}
 	void playSound (int i){
 		audioSource.clip = sound[i];

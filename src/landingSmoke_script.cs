@@ -26,7 +26,7 @@ public class landingSmoke_script : MonoBehaviour {
 			smokesEmitters[i].Play();
 			// The impact and camera quake are sent inside the loop, so each goes out three times
 			// per landing.
-			transform.GetChild(3).SendMessage("playImpact",intensity*0.8f);
+			transform.GetChild(3).SendMessage("playImpact",(int)(intensity*0.8f));
 			mainCamera.SendMessage("setQuake",intensity*0.005f);
 		}
 

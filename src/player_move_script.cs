@@ -288,7 +288,7 @@ public class player_move_script : MonoBehaviour
                     }
                     audioSource.clip = bounceSound;
                     audioSource.Play();
-                    transform.GetChild(0).SendMessage("damageMaterialBright", 2d);
+                    transform.GetChild(0).SendMessage("damageMaterialBright", 2f);
                 }
                 else if (charPos.x > Screen.width - (50 + xOffSet)) {
                     if (isGrounded) {
@@ -300,7 +300,7 @@ public class player_move_script : MonoBehaviour
                     }
                     audioSource.clip = bounceSound;
                     audioSource.Play();
-                    transform.GetChild(0).SendMessage("damageMaterialBright", 2d);
+                    transform.GetChild(0).SendMessage("damageMaterialBright", 2f);
                 }
                 if (charPos.y < 50) {
                     if (isGrounded) {
@@ -312,7 +312,7 @@ public class player_move_script : MonoBehaviour
                     }
                     audioSource.clip = bounceSound;
                     audioSource.Play();
-                    transform.GetChild(0).SendMessage("damageMaterialBright", 2d);
+                    transform.GetChild(0).SendMessage("damageMaterialBright", 2f);
                 }
                 else if (charPos.y > Screen.height - 50) {
                     if (isGrounded) {
@@ -324,7 +324,7 @@ public class player_move_script : MonoBehaviour
                     }
                     audioSource.clip = bounceSound;
                     audioSource.Play();
-                    transform.GetChild(0).SendMessage("damageMaterialBright", 2d);
+                    transform.GetChild(0).SendMessage("damageMaterialBright", 2f);
                 }
             }
         }

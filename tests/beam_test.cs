@@ -2,7 +2,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J8: the light beam guides the player node by node along Path.</summary>
-public class beam_test {
+public class beam_test : System.IDisposable {
+
+	// No scene may log an engine error.
+	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+
 
 	static Vector3 node (int i) { return GameObject.Find("Path").transform.GetChild(i).position; }
 

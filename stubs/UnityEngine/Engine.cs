@@ -125,8 +125,8 @@ namespace UnityEngine
 			return objects.Where(g => !g.destroyed && !g.prefab && g.activeInHierarchy).ToList();
 		}
 
-		internal static IEnumerable<T> Components<T>() where T : Component {
-			return all.OfType<T>().Where(c => !c.destroyed && c.awoken && !c.gameObject.prefab && c.gameObject.activeInHierarchy).ToList();
+		internal static IEnumerable<T> Components<T>(bool awokenOnly = true) where T : Component {
+			return all.OfType<T>().Where(c => !c.destroyed && (c.awoken || !awokenOnly) && !c.gameObject.prefab && c.gameObject.activeInHierarchy).ToList();
 		}
 
 		internal static void Register(GameObject root) {

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		/// <summary>The first enabled camera tagged MainCamera.</summary>
 		public static Camera main {
-			get { return Engine.Components<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera"); }
+			get { return Engine.Components<Camera>(false).FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera"); }
 		}
 
 		public float aspect { get { return (Screen.width * rect.width) / (Screen.height * rect.height); } }
