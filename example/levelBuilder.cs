@@ -248,6 +248,7 @@ public static class levelBuilder {
 		area.GetComponent<BoxCollider>().size = new Vector3(32, 60, 40);
 		cam.AddComponent<cameraFollow_script>().target = target;
 		cam.GetComponent<cameraFollow_script>().endLevelSound = new AudioClip();
+		cam.AddComponent<LetterBoxing>();
 		cam.AddComponent<noCursor_Camera_script>();
 		cam.AddComponent<cameraBloom_script>();
 		return cam;
