@@ -55,6 +55,7 @@ public static class levelBuilder {
 	}
 
 	public const float cameraHeight = 39.26f;
+	public const int cameraLayer = 30;
 
 	/// <summary>
 	/// Level 1: a ground, the player with its rig falling in over it, the camera 68 behind the beam and tilted 30
@@ -141,6 +142,7 @@ public static class levelBuilder {
 	public static GameObject player (Vector3 pos, GameObject[] prefabs) {
 		GameObject p = make("Player", null, pos + new Vector3(0, 1.3797f, 0), typeof(Rigidbody), typeof(BoxCollider), typeof(AudioSource));
 		p.GetComponent<BoxCollider>().size = new Vector3(1, 2.7593915f, 1);
+		p.layer = 9;
 		GameObject model = make("model", p.transform, typeof(Animator), typeof(AudioSource));
 		Transform[] bones = rig(model.transform);
 		instantiate_in_anim_script events = model.AddComponent<instantiate_in_anim_script>();
@@ -229,6 +231,7 @@ public static class levelBuilder {
 	public static GameObject mainCamera (Transform target, Vector3 groundCenter) {
 		GameObject cam = make("Main Camera", null, groundCenter + new Vector3(0, cameraHeight, -68), typeof(Camera), typeof(AudioSource), typeof(BoxCollider), typeof(Rigidbody));
 		cam.tag = "MainCamera";
+		cam.layer = cameraLayer;
 		cam.transform.rotation = Quaternion.Euler(30, 0, 0);
 		cam.GetComponent<Camera>().orthographicSize = 10;
 		cam.GetComponent<Rigidbody>().isKinematic = true;

@@ -44,6 +44,7 @@ namespace UnityEngine
 			levels.Clear();
 			levelToLoad = -1;
 			Physics.Reset();
+			Physics.ResetSettings();
 			Time.Reset();
 			Input.Reset();
 			PlayerPrefs.DeleteAll();

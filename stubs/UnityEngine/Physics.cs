@@ -79,7 +79,21 @@ namespace UnityEngine
 		static readonly Dictionary<long, KeyValuePair<Collider, Collider>> pairs = new Dictionary<long, KeyValuePair<Collider, Collider>>();
 		static readonly Dictionary<Collider, int> ids = new Dictionary<Collider, int>();
 
+		static readonly HashSet<int> ignored = new HashSet<int>();
+
 		internal static void Reset() { contacts.Clear(); pairs.Clear(); ids.Clear(); }
+		internal static void ResetSettings() { ignored.Clear(); }
+
+		/// <summary>The project's layer collision matrix: colliders on these two layers don't meet.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
+			int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
+			if (ignore) ignored.Add(key); else ignored.Remove(key);
+		}
+
+		static bool Meet(Collider a, Collider b) {
+			int l1 = a.gameObject.layer, l2 = b.gameObject.layer;
+			return !ignored.Contains(Math.Min(l1, l2) * 32 + Math.Max(l1, l2));
+		}
 
 		static IEnumerable<Collider> Live(int layerMask) {
 			return Engine.Components<Collider>().Where(c => c.enabled && ((1 << c.gameObject.layer) & layerMask) != 0);
@@ -136,6 +150,7 @@ namespace UnityEngine
 					Rigidbody ra = a.attachedRigidbody, rbb = b.attachedRigidbody;
 					if (ra == null && rbb == null) continue;
 					if (ra != null && ra == rbb) continue;
+					if (!Meet(a, b)) continue;
 					if (!a.bounds.Intersects(b.bounds)) continue;
 					int ia = Id(a), ib = Id(b);
 					long key = ia < ib ? ((long)ia << 32) | (uint)ib : ((long)ib << 32) | (uint)ia;
