@@ -31,7 +31,7 @@ public class wrap_test : System.IDisposable {
 	[Fact]
 	public void theSecondFallOutOfTheBottomRespawnsAtTheLedge () {
 		scenes.landed(() => {
-			Object.Destroy(GameObject.Find("ground"));
+			GameObject.Find("ground").SetActive(false);
 			levelBuilder.block("platform", new Vector3(0, -0.5f, 0), new Vector3(10, 1, 10), 8);
 		});
 		Input.SetAxis("Horizontal", -1);
