@@ -104,6 +104,10 @@ public class player_test : System.IDisposable {
 		Assert.True(smoke.startSize > 1f);
 		Assert.Equal(scenes.player.position.y - 1.5f, emitter.position.y, 3);
 		Assert.Single(Object.FindObjectsOfType<player_impact_script>(), r => r.name == "playerImpact(Clone)");
+		// The distortion ring under the smoke plays from the landing's strength, capped at 55.
+		Transform ring = emitter.GetChild(3);
+		Assert.True(ring.localScale.x > 2f);
+		Assert.InRange(ring.GetComponent<Renderer>().material.GetFloat("_BumpAmt"), 1f, 55f);
 		float x = scenes.beam.transform.position.x;
 		Assert.Contains(Enumerable.Range(0, 10).Select(i => { gameHost.frame(); return scenes.mainCamera.position.x; }), cx => Mathf.Abs(cx - x) > 1e-3f);
 	}
