@@ -12,9 +12,12 @@ public static class gameHost {
 		Engine.Reset();
 		animatorHost.reset();
 		UnityEngine.Random.InitState(7);
-		// The project's layer matrix: the camera's view (layer 30) and the screen area (29) don't meet the default layer.
-		Physics.IgnoreLayerCollision(levelBuilder.cameraLayer, 0);
-		Physics.IgnoreLayerCollision(29, 0);
+		// The project's layer matrix: the camera's view (layer 30) and the screen area (29) meet neither the default
+		// layer nor the sword's.
+		foreach (int layer in new[] { 0, levelBuilder.swordLayer }) {
+			Physics.IgnoreLayerCollision(levelBuilder.cameraLayer, layer);
+			Physics.IgnoreLayerCollision(29, layer);
+		}
 		Engine.RegisterLevel(0, "mainMenu", levelBuilder.mainMenu);
 		Engine.RegisterLevel(1, "Level_1", levelBuilder.level1);
 		Engine.LoadLevel(level);

@@ -56,6 +56,7 @@ public static class levelBuilder {
 
 	public const float cameraHeight = 39.26f;
 	public const int cameraLayer = 30;
+	public const int swordLayer = 11;
 
 	/// <summary>
 	/// Level 1: a ground, the player with its rig falling in over it, the camera 68 behind the beam and tilted 30
@@ -128,7 +129,8 @@ public static class levelBuilder {
 		b[7] = make("rightArm", b[6]).transform;
 		make("neck", b[6]);
 		make("scarf", b[6]);
-		b[8] = make("leftArm", b[6]).transform;
+		// The model is turned to face the player's forward, so its own forward is the player's back.
+		b[8] = make("leftArm", b[6], new Vector3(0.3f, 0.4f, -1.3f)).transform;
 		b[9] = make("leftHand", b[8]).transform;
 		b[10] = make("tail", b[6]).transform;
 		b[11] = make("tailEnd", b[10]).transform;
@@ -144,13 +146,15 @@ public static class levelBuilder {
 		p.GetComponent<BoxCollider>().size = new Vector3(1, 2.7593915f, 1);
 		p.layer = 9;
 		GameObject model = make("model", p.transform, typeof(Animator), typeof(AudioSource));
+		model.transform.localRotation = Quaternion.Euler(0, 180, 0);
 		Transform[] bones = rig(model.transform);
 		instantiate_in_anim_script events = model.AddComponent<instantiate_in_anim_script>();
 		events.playerMat = new[] { material("playerBody", Color.white), material("playerCape", Color.white) };
 		events.go = prefabs;
 		model.AddComponent<playSoundInAnim_script>().sounds = clips(22);
-		GameObject sword = make("sword", bones[7], typeof(BoxCollider), typeof(AudioSource), typeof(swordHand_script));
+		GameObject sword = make("sword", bones[7], new Vector3(0, 0, -1.5f), typeof(BoxCollider), typeof(AudioSource), typeof(swordHand_script));
 		sword.GetComponent<BoxCollider>().isTrigger = true;
+		sword.layer = swordLayer;
 		sword.GetComponent<BoxCollider>().size = new Vector3(1, 1, 3);
 		sword.GetComponent<swordHand_script>().sounds = clips(4);
 		make("backSword", bones[6].GetChild(0).GetChild(0));
@@ -188,7 +192,7 @@ public static class levelBuilder {
 		GameObject master = make("ghostMaster", ghosts.transform, typeof(ghostMaster_script));
 		foreach (string side in new[] { "ghostUp", "ghostRight", "ghostDown", "ghostLeft" }) {
 			GameObject ghost = make(side, master.transform);
-			ghost.AddComponent<ghost_script>().bones = rig(ghost.transform);
+			ghost.AddComponent<ghost_script>().bones = rig(make("ghostModel", ghost.transform).transform);
 		}
 		return p;
 	}
