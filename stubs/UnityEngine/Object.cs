@@ -296,6 +296,7 @@ namespace UnityEngine
 		public Transform parent {
 			get { return parentValue; }
 			set {
+				if (value == parentValue) return;
 				Vector3 p = position;
 				Quaternion r = rotation;
 				Vector3 s = lossyScale;
