@@ -248,6 +248,8 @@ public class moveLight_script : MonoBehaviour {
 	private void turnOffLight() {
 
 		playerDead = true;
+		// Stops the fade-in from Awake, which never ends and would hold the light up against this fade.
+		StopAllCoroutines();
 		StartCoroutine(setIntensityTo(0.0f));
 	}
 	
