@@ -62,6 +62,18 @@ public static class animatorHost {
 		state("player_grab", 0, "player_idle").leaveWhen = a => !a.GetBool("isGrabbing");
 		state("player_dying", 1f, "player_dead").on(0.9f, "activeDeadMenu");
 		state("player_end", 1f, "player_leavingLevel").on(0, "materialToWhite");
+
+		// The bosses share their state names; each clip sends the events of the boss that plays it.
+		Func<Animator, bool> boss = a => a.GetComponent<Boss_script>() != null;
+		Func<Animator, bool> level6 = a => a.GetComponent<Level6_Boss_script>() != null;
+		state("boss_idle", 0, "boss_dashing").leaveWhen = a => a.GetBool("dashing");
+		state("boss_dashing", 0, "boss_idle").leaveWhen = a => boss(a) && !a.GetBool("dashing");
+		state("boss_attack", 0.8f, "boss_idle")
+			.on(0, "playAttackSound").on(0.4f, "shakeCamera", 0.5f, boss).on(0.4f, "bloomIntensity", 1f, boss).on(0.8f, "setLookingTrue", level6);
+		state("boss_attack2", 1f, "boss_idle").on(0.5f, "shootProjectiles").on(0.5f, "shakeCamera", 1f);
+		state("boss_protect", 0.5f, "boss_idle").on(0, "playProtectSound", boss).on(0.5f, "setLookingTrue", level6);
+		state("boss_damage", 0.7f, "boss_idle").on(0, "playDamageSound").on(0.7f, "setLookingTrue", level6);
+		state("boss_turningBack", 0, "boss_searching");
 	}
 
 	public static void reset () { seen.Clear(); }
@@ -69,6 +81,8 @@ public static class animatorHost {
 	/// <summary>Runs after each frame: sends the events whose time has come and moves finished states on.</summary>
 	public static void step () {
 		foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>()) {
+			// A boss's animator starts in its idle state.
+			if (a.stateName == null && (a.GetComponent<Boss_script>() != null || a.GetComponent<Level6_Boss_script>() != null)) a.Play("boss_idle");
 			string s = a.stateName;
 			animClip c;
 			if (s == null || !clips.TryGetValue(s, out c)) continue;
