@@ -2,10 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J8: the light beam guides the player node by node along Path.</summary>
-public class beam_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class beam_test : noEngineErrors {
 
 
 	static Vector3 node (int i) { return GameObject.Find("Path").transform.GetChild(i).position; }

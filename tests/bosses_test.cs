@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J11 the boss fight, J12 the level 6 boss.</summary>
-public class bosses_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class bosses_test : noEngineErrors {
 
 	static Transform chain (Transform parent, params string[] names) {
 		foreach (string n in names) parent = levelBuilder.make(n, parent).transform;

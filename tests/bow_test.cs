@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J6: B bends the bow, releasing fires an arrow that flies, trails, hits and retargets.</summary>
-public class bow_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class bow_test : noEngineErrors {
 
 	static arrow_script arrow { get { return Object.FindObjectsOfType<arrow_script>().FirstOrDefault(); } }
 
@@ -16,10 +13,7 @@ public class bow_test : System.IDisposable {
 			scenes.move.hasBow = true;
 			if (more != null) more();
 		});
-		Input.SetAxis("Horizontal", 1);
-		gameHost.frames(3);
-		gameHost.release();
-		gameHost.frames(5);
+		scenes.turnRight();
 	}
 
 	[Fact]

@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J9: the camera follows, quakes, flashes, orbits at the level end, fades its sound and letterboxes.</summary>
-public class camera_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class camera_test : noEngineErrors {
 
 	static Vector3 behind (Transform target) { return new Vector3(target.position.x, levelBuilder.cameraHeight, target.position.z - 68); }
 

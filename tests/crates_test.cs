@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J7: Y grabs a pushCube, pushes it along one axis and drops it; a crate off its ground topples and lands.</summary>
-public class crates_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class crates_test : noEngineErrors {
 
 	static Transform crate (Vector3 pos) {
 		GameObject holder = GameObject.Find("crates") ?? levelBuilder.make("crates", null);
@@ -22,10 +19,7 @@ public class crates_test : System.IDisposable {
 
 	/// <summary>Turns the player to face +x and holds Y.</summary>
 	static void grab () {
-		Input.SetAxis("Horizontal", 1);
-		gameHost.frames(3);
-		gameHost.release();
-		gameHost.frames(5);
+		scenes.turnRight();
 		Input.SetButton("yButton", true);
 		gameHost.frames(2);
 	}

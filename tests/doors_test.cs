@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J14: a pressed button opens its doors for its time, or for good once the beam reaches it; the door mat.</summary>
-public class doors_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class doors_test : noEngineErrors {
 
 	static Material red = levelBuilder.material("doorOff", new Color(1, 0, 0));
 	static Material white = levelBuilder.material("doorOn", Color.white);

@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J17: the scene effects, each on a scene made for it in level 1.</summary>
-public class effects_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class effects_test : noEngineErrors {
 
 	static GameObject shown (string name, Vector3 pos, params System.Type[] scripts) {
 		GameObject g = levelBuilder.make(name, null, pos, typeof(MeshRenderer));

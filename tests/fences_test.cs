@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J16: a fence's planks rise in sequence once the moving player comes within 35.</summary>
-public class fences_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class fences_test : noEngineErrors {
 
 	static Transform fence (Vector3 pos) {
 		GameObject f = levelBuilder.make("fence", null, pos);

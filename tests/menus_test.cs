@@ -6,10 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>J13: the menus and the saved progress.</summary>
-public class menus_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class menus_test : noEngineErrors {
 
 
 	static int level1Loads;

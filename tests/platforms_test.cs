@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J15: moving platforms by the prefix of their name: first, moving, movingOnStep, movingOffStep.</summary>
-public class platforms_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class platforms_test : noEngineErrors {
 
 	static Material dark = levelBuilder.material("platOff", new Color(0.2f, 0.2f, 0.2f));
 	static Material lit = levelBuilder.material("platOn", Color.white);

@@ -3,10 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J1 walk and run, J2 dash, J3 fall and land.</summary>
-public class player_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class player_test : noEngineErrors {
 
 
 	[Fact]

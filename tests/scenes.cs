@@ -2,6 +2,11 @@ using System;
 using UnityEngine;
 using Xunit;
 
+/// <summary>Each test ends by checking that its scene logged no engine error.</summary>
+public abstract class noEngineErrors : IDisposable {
+	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+}
+
 /// <summary>What the tests share: level 1 through the example's builders and host, and its parts by name.</summary>
 static class scenes {
 	public static Transform player { get { return GameObject.Find("Player").transform; } }
@@ -17,6 +22,14 @@ static class scenes {
 		gameHost.start(1);
 		if (before != null) before();
 		Assert.True(gameHost.until(() => anim.stateName == "player_idle", 400));
+	}
+
+	/// <summary>Turns the player to face +x with a short push of the stick.</summary>
+	public static void turnRight () {
+		Input.SetAxis("Horizontal", 1);
+		gameHost.frames(3);
+		gameHost.release();
+		gameHost.frames(5);
 	}
 
 	/// <summary>Walks right until the first screen crossing shows the beam, as level 1 asks.</summary>

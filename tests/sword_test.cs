@@ -2,10 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J5: X swings the sword; hits place the shatter and flash, cut bamboo and retarget on socles.</summary>
-public class sword_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class sword_test : noEngineErrors {
 
 	/// <summary>Level 1 with the sword taken, the player turned to face +x.</summary>
 	static void armed (System.Action more = null) {
@@ -13,10 +10,7 @@ public class sword_test : System.IDisposable {
 			scenes.move.hasSword = true;
 			if (more != null) more();
 		});
-		Input.SetAxis("Horizontal", 1);
-		gameHost.frames(3);
-		gameHost.release();
-		gameHost.frames(5);
+		scenes.turnRight();
 		Assert.Equal(90f, scenes.player.eulerAngles.y, 2);
 	}
 

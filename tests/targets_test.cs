@@ -2,10 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J8: the camera targets that the beam switches between.</summary>
-public class targets_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class targets_test : noEngineErrors {
 
 	[Fact]
 	public void theOtherTargetsSinkUntilTheSwordHitsTheirSwitch () {

@@ -2,10 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J4: leaving the layer-29 area wraps the player to the opposite edge.</summary>
-public class wrap_test : System.IDisposable {
-
-	// No scene may log an engine error.
-	public void Dispose () { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors)); }
+public class wrap_test : noEngineErrors {
 
 
 	static float emission { get { return scenes.anim.GetComponent<instantiate_in_anim_script>().playerMat[0].GetColor("_EmissionColor").r; } }

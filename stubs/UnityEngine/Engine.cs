@@ -469,9 +469,7 @@ namespace UnityEngine
 		static readonly HashSet<string> held = new HashSet<string>();
 		static readonly HashSet<string> downs = new HashSet<string>();
 		static readonly HashSet<string> ups = new HashSet<string>();
-		static string[] joysticks = new string[0];
-
-		internal static void Reset() { axes.Clear(); held.Clear(); downs.Clear(); ups.Clear(); joysticks = new string[0]; }
+		internal static void Reset() { axes.Clear(); held.Clear(); downs.Clear(); ups.Clear(); }
 		internal static void EndFrame() { downs.Clear(); ups.Clear(); }
 
 		public static void SetAxis(string name, float value) { axes[name] = value; }
@@ -480,7 +478,6 @@ namespace UnityEngine
 			if (!down && held.Remove(name)) ups.Add(name);
 		}
 		public static void SetKey(KeyCode key, bool down) { SetButton("key:" + key, down); }
-		public static void SetJoystickNames(params string[] names) { joysticks = names; }
 
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
 		public static bool GetButton(string name) { return held.Contains(name); }
@@ -488,6 +485,7 @@ namespace UnityEngine
 		public static bool GetButtonUp(string name) { return ups.Contains(name); }
 		public static bool GetKey(KeyCode key) { return GetButton("key:" + key); }
 		public static bool GetKeyDown(KeyCode key) { return GetButtonDown("key:" + key); }
-		public static string[] GetJoystickNames() { return joysticks; }
+		/// <summary>No controller is connected to the stand-in.</summary>
+		public static string[] GetJoystickNames() { return new string[0]; }
 	}
 }

@@ -43,10 +43,9 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public bool isKinematic;
-		public float mass = 1f;
 
-		/// <summary>Force in self space over one fixed step.</summary>
-		public void AddRelativeForce(Vector3 force) { velocity += transform.rotation * force * (Engine.step * Time.timeScale / mass); }
+		/// <summary>Force in self space over one fixed step, on a mass of 1.</summary>
+		public void AddRelativeForce(Vector3 force) { velocity += transform.rotation * force * (Engine.step * Time.timeScale); }
 	}
 
 	public struct RaycastHit
