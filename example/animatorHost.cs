@@ -13,6 +13,7 @@ public static class animatorHost {
 		public float length;
 		public string next;
 		public Func<Animator, bool> leaveWhen;
+		public Action<Animator> pose;
 		public List<animEvent> events = new List<animEvent>();
 	}
 
@@ -26,6 +27,7 @@ public static class animatorHost {
 
 	static readonly Dictionary<string, animClip> clips = new Dictionary<string, animClip>();
 	static readonly Dictionary<Animator, KeyValuePair<string, float>> seen = new Dictionary<Animator, KeyValuePair<string, float>>();
+	static readonly Dictionary<Animator, Vector3[]> closedSides = new Dictionary<Animator, Vector3[]>();
 
 	static animClip state (string name, float length, string next) {
 		animClip c = new animClip { length = length, next = next };
@@ -45,6 +47,14 @@ public static class animatorHost {
 
 	static bool dash (Animator a) { return a.GetFloat("actionIndex") != 0; }
 	static Func<Animator, bool> eventIndex (float i) { return a => a.GetFloat("eventIndex") == i; }
+
+	/// <summary>A door's two sides (children 0 and 1) slide apart by a side's width as open goes from 0 to 1.</summary>
+	static void slide (Animator a, float open) {
+		Transform right = a.transform.GetChild(0), left = a.transform.GetChild(1);
+		float width = right.GetChild(0).GetComponent<Renderer>().bounds.size.x * Mathf.Clamp01(open);
+		right.localPosition = closedSides[a][0] + new Vector3(width, 0, 0);
+		left.localPosition = closedSides[a][1] - new Vector3(width, 0, 0);
+	}
 
 	static animatorHost () {
 		state("player_actions", 0.5f, "player_idle")
@@ -74,15 +84,27 @@ public static class animatorHost {
 		state("boss_protect", 0.5f, "boss_idle").on(0, "playProtectSound", boss).on(0.5f, "setLookingTrue", level6);
 		state("boss_damage", 0.7f, "boss_idle").on(0, "playDamageSound").on(0.7f, "setLookingTrue", level6);
 		state("boss_turningBack", 0, "boss_searching");
+
+		// A door rests closed; its button's isTriggered opens it, lighting the mat, and holds it open until it turns false.
+		state("door_closed", 0, "door_opening").leaveWhen = a => a.GetBool("isTriggered");
+		state("door_opening", 1f, "door_open")
+			.on(0, "setTargetLerp", 1f).on(0, "playSound", 0).on(0, "StartEmittingSmoke").on(0, "quake").pose = a => slide(a, a.stateTime);
+		state("door_open", 0, "door_closing").leaveWhen = a => !a.GetBool("isTriggered");
+		state("door_closing", 1f, "door_closed").on(0, "setTargetLerp", 0f).on(0, "playSound", 1).pose = a => slide(a, 1 - a.stateTime);
 	}
 
-	public static void reset () { seen.Clear(); }
+	public static void reset () { seen.Clear(); closedSides.Clear(); }
 
 	/// <summary>Runs after each frame: sends the events whose time has come and moves finished states on.</summary>
 	public static void step () {
 		foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>()) {
 			// A boss's animator starts in its idle state.
 			if (a.stateName == null && (a.GetComponent<Boss_script>() != null || a.GetComponent<Level6_Boss_script>() != null)) a.Play("boss_idle");
+			// A door's animator starts closed, with its sides where the scene put them.
+			if (a.stateName == null && a.GetComponent<doorMat_script>() != null && !closedSides.ContainsKey(a)) {
+				closedSides[a] = new[] { a.transform.GetChild(0).localPosition, a.transform.GetChild(1).localPosition };
+				a.Play("door_closed");
+			}
 			string s = a.stateName;
 			animClip c;
 			if (s == null || !clips.TryGetValue(s, out c)) continue;
@@ -95,6 +117,7 @@ public static class animatorHost {
 				if (e.hasValue) a.SendMessage(e.method, e.value);
 				else a.SendMessage(e.method);
 			}
+			if (c.pose != null) c.pose(a);
 			if ((c.length > 0 && a.stateTime >= c.length) || (c.leaveWhen != null && c.leaveWhen(a))) a.Play(c.next);
 		}
 	}

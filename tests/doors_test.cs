@@ -8,10 +8,23 @@ public class doors_test : noEngineErrors {
 	static Material red = levelBuilder.material("doorOff", new Color(1, 0, 0));
 	static Material white = levelBuilder.material("doorOn", Color.white);
 
-	/// <summary>A door group: its doors first, then the button with its line, then the frame.</summary>
+	/// <summary>A door group as the game joins it: its doors first, each with its animator, mat and two sides, then
+	/// the button with its line, then the frame.</summary>
 	static button_script doors (string buttonName, int doorCount, int index) {
 		GameObject group = levelBuilder.make("doorGroup", null, new Vector3(3, 0, 0));
-		for (int i = 0; i < doorCount; i++) levelBuilder.make("door" + i, group.transform, new Vector3(2 + i, 1, 4), typeof(Animator));
+		for (int i = 0; i < doorCount; i++) {
+			GameObject door = levelBuilder.make("door" + i, group.transform, new Vector3(2 + i, 1, 4), typeof(Animator), typeof(AudioSource));
+			for (int side = 0; side < 2; side++) {
+				GameObject s = levelBuilder.make(side == 0 ? "rightSide" : "leftSide", door.transform, new Vector3(side == 0 ? 0.5f : -0.5f, 0, 0));
+				for (int part = 0; part < 3 + side; part++) levelBuilder.make("part" + part, s.transform, typeof(MeshRenderer));
+				levelBuilder.make("rune", s.transform.GetChild(2 + side), typeof(MeshRenderer));
+			}
+			doorMat_script mat = door.AddComponent<doorMat_script>();
+			mat.mat = red;
+			mat.white = white;
+			mat.sound = levelBuilder.clips(2);
+			mat.smoke = levelBuilder.prefab(levelBuilder.make("matSmoke", null, typeof(MeshRenderer)));
+		}
 		GameObject button = levelBuilder.make(buttonName, group.transform, new Vector3(0, 0.2f, 0), typeof(BoxCollider), typeof(AudioSource));
 		button.transform.localScale = new Vector3(2, 0.4f, 2);
 		button.GetComponent<BoxCollider>().isTrigger = true;
@@ -65,33 +78,33 @@ public class doors_test : noEngineErrors {
 	}
 
 	[Fact]
-	public void theDoorMatBlendsSmokesSoundsAndQuakes () {
-		GameObject matObject = null;
-		scenes.landed(() => {
-			matObject = levelBuilder.make("doorMat", null, new Vector3(0, 0, 8), typeof(AudioSource));
-			for (int side = 0; side < 2; side++) {
-				GameObject s = levelBuilder.make(side == 0 ? "rightSide" : "leftSide", matObject.transform, new Vector3(side == 0 ? 2 : -2, 0, 0));
-				for (int i = 0; i < 3 + side; i++) levelBuilder.make("part" + i, s.transform, typeof(MeshRenderer));
-				levelBuilder.make("rune", s.transform.GetChild(s.transform.childCount - 1), typeof(MeshRenderer));
-			}
-			doorMat_script script = matObject.AddComponent<doorMat_script>();
-			script.mat = red;
-			script.white = white;
-			script.sound = levelBuilder.clips(3);
-			script.smoke = levelBuilder.prefab(levelBuilder.make("matSmoke", null, typeof(MeshRenderer)));
-		});
-		Renderer rune = matObject.transform.GetChild(1).GetChild(3).GetChild(0).GetComponent<Renderer>();
+	public void theDoorsClipsSlideItsSidesLightTheMatSmokeSoundAndQuakeThenCloseIt () {
+		button_script button = null;
+		scenes.landed(() => button = doors("button", 1, 5));
+		Transform door = button.transform.parent.GetChild(0);
+		Renderer rune = door.GetChild(1).GetChild(3).GetChild(0).GetComponent<Renderer>();
+		AudioSource audio = door.GetComponent<AudioSource>();
+		AudioClip[] sound = door.GetComponent<doorMat_script>().sound;
 		Assert.Equal(red.color, rune.material.color);
-		matObject.SendMessage("setTargetLerp", 1f);
-		gameHost.frames(5);
+		Input.SetAxis("Horizontal", 1);
+		Assert.True(gameHost.until(() => door.GetComponent<Animator>().GetBool("isTriggered"), 60));
+		Assert.True(gameHost.until(() => scenes.player.position.x > 4.5f, 60));
+		gameHost.release();
+		float[] cameraX = Enumerable.Range(0, 10).Select(i => { gameHost.frame(); return scenes.mainCamera.position.x; }).ToArray();
+		Assert.Contains(cameraX, x => Mathf.Abs(x - 8) > 0.01f);
 		Assert.Equal(Color.white, rune.material.color);
-
-		matObject.SendMessage("StartEmittingSmoke");
 		Assert.Equal(60, Object.FindObjectsOfType<MeshRenderer>().Count(r => r.name == "matSmoke(Clone)"));
-		matObject.SendMessage("playSound", 2);
-		Assert.Equal(matObject.GetComponent<doorMat_script>().sound[2], matObject.GetComponent<AudioSource>().clip);
-		Assert.True(matObject.GetComponent<AudioSource>().isPlaying);
-		matObject.SendMessage("quake");
-		Assert.Contains(Enumerable.Range(0, 10).Select(i => { gameHost.frame(); return scenes.mainCamera.position.x; }), x => Mathf.Abs(x - 8) > 0.01f);
+		Assert.Equal(sound[0], audio.clip);
+		Assert.True(audio.isPlaying);
+		gameHost.frames(50);
+		Assert.Equal(1.5f, door.GetChild(0).localPosition.x, 3);
+		Assert.Equal(-1.5f, door.GetChild(1).localPosition.x, 3);
+
+		Assert.True(gameHost.until(() => !door.GetComponent<Animator>().GetBool("isTriggered"), 300));
+		gameHost.frames(55);
+		Assert.Equal(red.color, rune.material.color);
+		Assert.Equal(sound[1], audio.clip);
+		Assert.Equal(0.5f, door.GetChild(0).localPosition.x, 3);
+		Assert.Equal(-0.5f, door.GetChild(1).localPosition.x, 3);
 	}
 }

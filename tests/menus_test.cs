@@ -172,6 +172,7 @@ public class menus_test : noEngineErrors {
 		Assert.False(select.gameObject.activeSelf);
 		Assert.True(menu.transform.GetChild(0).gameObject.activeSelf);
 
+		PlayerPrefs.SetInt("level_index_1", 2);
 		menu.GetComponent<menuFunction_script>().loadLevelFromStart(1);
 		Assert.Equal(0, PlayerPrefs.GetInt("level_index_1"));
 	}

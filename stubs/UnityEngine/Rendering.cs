@@ -9,7 +9,6 @@ namespace UnityEngine
 	/// <summary>Orthographic only.</summary>
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public int cullingMask = -1;
@@ -207,7 +206,6 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 
 		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	public class ParticleSystem : Component
