@@ -27,8 +27,8 @@ public class exclamationMark_V2_script : MonoBehaviour {
 	void OnEnable () {
 		
 		// OnEnable runs before Start on the first activation, when startColor is not yet captured.
-		// The frame check skips that first call.
-		if(Time.frameCount > 10)
+		// The renderer check skips that first call.
+		if(renderer != null)
 		{
 			renderer.material.SetColor("_TintColor", startColor);
       		childrenderer.material.SetColor("_TintColor", startColor);

@@ -108,6 +108,13 @@ public class effects_test : noEngineErrors {
 		reusable.SetActive(true);
 		Assert.Equal(1f, reusable.GetComponent<Renderer>().material.GetColor("_TintColor").a);
 		Assert.Equal(1f, reusable.transform.GetChild(0).GetComponent<Renderer>().material.GetColor("_TintColor").a);
+		// A copy made in play, long after the load, wakes with OnEnable before its Start too.
+		GameObject copy = Object.Instantiate(reusable);
+		gameHost.frame();
+		copy.GetComponent<exclamationMark_V2_script>().fadeCor();
+		gameHost.frames(45);
+		copy.SetActive(true);
+		Assert.Equal(1f, copy.GetComponent<Renderer>().material.GetColor("_TintColor").a);
 
 		Transform emitter = GameObject.Find("decorSmokeEmitter").transform;
 		emitter.gameObject.SendMessage("emitCubeSmokes", scenes.player);
