@@ -145,7 +145,7 @@ public class menuFunction_script : MonoBehaviour {
 
 		// Positions are saved only while the light beam follows its target, so a reload can resume
 		// at that spot.
-		if (Application.loadedLevel != 0 && lightBeam.GetComponent<moveLight_script> ().followingTarget) {
+		if (Application.loadedLevel != 0 && lightBeam != null && lightBeam.GetComponent<moveLight_script> ().followingTarget) {
 			PlayerPrefs.SetFloat ("level_" + Application.loadedLevel + "_PosX", lightBeam.transform.position.x);
 			PlayerPrefs.SetFloat ("level_" + Application.loadedLevel + "_PosY", lightBeam.transform.position.y);
 			PlayerPrefs.SetFloat ("level_" + Application.loadedLevel + "_PosZ", lightBeam.transform.position.z);
@@ -200,7 +200,7 @@ public class menuFunction_script : MonoBehaviour {
 		PlayerPrefs.SetInt("currentLevel", Application.loadedLevel);
 
 		PlayerPrefs.SetInt ("player_health", GameObject.Find ("hb").GetComponent<healthBar_script>().health);
-		if (lightBeam.GetComponent<moveLight_script> ().followingTarget) {
+		if (lightBeam != null && lightBeam.GetComponent<moveLight_script> ().followingTarget) {
 			PlayerPrefs.SetFloat ("level_" + Application.loadedLevel + "_PosX", lightBeam.transform.position.x);
 			PlayerPrefs.SetFloat ("level_" + Application.loadedLevel + "_PosY", lightBeam.transform.position.y);
 			PlayerPrefs.SetFloat ("level_" + Application.loadedLevel + "_PosZ", lightBeam.transform.position.z);

@@ -180,9 +180,8 @@ public class player_move_script : MonoBehaviour
         fakeGrab = transform.GetChild(2).gameObject;
         fakeGrab.SetActive(false);
 
-        // When the beam is already following, the player starts with the sword stowed. This
-        // dereferences lightBeam, so the scene must contain one.
-        if (lightBeam.GetComponent<moveLight_script>().followingTarget) { // si lightBeam skip attenteEpee, player a déjà l'épee avec lui
+        // When the beam is already following, the player starts with the sword stowed.
+        if (lightBeam != null && lightBeam.GetComponent<moveLight_script>().followingTarget) { // si lightBeam skip attenteEpee, player a déjà l'épee avec lui
             handSword.SetActive(false);
             transform.GetChild(0).GetChild(2).GetChild(1).GetChild(0).gameObject.SetActive(true);
             hasSword = true;

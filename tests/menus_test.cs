@@ -113,6 +113,18 @@ public class menus_test : noEngineErrors {
 	}
 
 	[Fact]
+	public void inALevelWithoutALightBeamThePlayerStartsAndQuitAndBackToTheMenuStillSave () {
+		// Such a level has a lightBeamCube in its place.
+		scenes.landed(() => GameObject.Find("lightBeam").name = "lightBeamCube");
+		scenes.menu.quit();
+		Assert.True(Application.quitRequested);
+		Assert.Equal(100, PlayerPrefs.GetInt("player_health"));
+		scenes.menu.backToMainMenu();
+		Assert.Equal(1, PlayerPrefs.GetInt("currentLevel"));
+		scenes.loads(0);
+	}
+
+	[Fact]
 	public void restartClearsTheLevelsKeysAndDeathRestartReloadsItAlive () {
 		scenes.landed();
 		PlayerPrefs.SetInt("level_index_1", 2);
