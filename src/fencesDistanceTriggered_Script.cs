@@ -67,6 +67,8 @@ public class fencesDistanceTriggered_Script : MonoBehaviour {
 		}
 
 		yield return new WaitForSeconds(0.1f);
+		// At a low frame rate the last plank can still be rising; destroying this would stop it.
+		while(planks[planks.Length - 1].position.y < 0.69f) yield return null;
 
 		Destroy(GetComponent<fencesDistanceTriggered_Script>());
 	}

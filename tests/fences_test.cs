@@ -26,6 +26,8 @@ public class fences_test : noEngineErrors {
 		gameHost.frames(20);
 		Assert.Equal(0.69f - 6.4f, near.GetChild(0).position.y, 4);
 
+		// 25 frames a second: 0.1 s is less than a plank's rise.
+		Time.timeScale = 2;
 		Input.SetAxis("Horizontal", 1);
 		gameHost.frames(2);
 		gameHost.release();
