@@ -108,7 +108,6 @@ public class moving_plat_script : MonoBehaviour {
 		else if (type == PlatFormType.moving || type == PlatFormType.offStep) {
 			triggered = true;
 			updateMat = fadeMatTo(1.0f);
-			StartCoroutine(updateMat);
 			if (type == PlatFormType.moving) {
 				// Plain moving platforms keep only lines 0 to 15, so they need at least 36
 				// children. limit is cut so later loops skip the destroyed lines.
@@ -117,6 +116,9 @@ public class moving_plat_script : MonoBehaviour {
 					limit = 16;
 				}
 			}
+			// Fading to 1 walks downward from the last line kept.
+			index = limit - 1;
+			StartCoroutine(updateMat);
 		}
 	}
 	
@@ -164,9 +166,13 @@ public class moving_plat_script : MonoBehaviour {
 	void OnCollisionStay(Collision coll) {
 		if (coll.gameObject.tag != "movingPlat" && coll.gameObject.name != "Player") {
 			// Non-platform obstacles push the platform back the way it came by setting the sign of
-			// speed directly.
-			if (transform.position.x < coll.transform.position.x) speed = 1;
-			else speed = -1;
+			// speed directly: 1 goes left along x, forward along z.
+			if (axis == Axis.x) {
+				if (transform.position.x < coll.transform.position.x) speed = 1;
+				else speed = -1;
+			}
+			else if (transform.position.z < coll.transform.position.z) speed = -1;
+			else speed = 1;
 		}
 		else if (coll.gameObject.tag == "movingPlat" && type == PlatFormType.moving) {
 			float hetch = Mathf.Abs(transform.position.x - coll.transform.position.x);
@@ -274,7 +280,7 @@ public class moving_plat_script : MonoBehaviour {
 						audioSource.Play();
 					
 						for (int i = 0; i < 9; i ++) {
-							audioSources[index].pitch = 5.0f; 
+							audioSources[i].pitch = 5.0f;
 							audioSources[i].clip = audioClipLines[i];
 							audioSources[i].Play();
 						}

@@ -45,6 +45,10 @@ public class platforms_test : noEngineErrors {
 		levelBuilder.block("wall", new Vector3(14, -0.5f, 10), new Vector3(2, 1, 6), 22);
 		gameHost.frame();
 		Assert.Equal(16, m.transform.childCount);
+		gameHost.frames(40);
+		// Its lines light up one after another from the last kept.
+		Assert.Equal(lit.color, line(m, 15));
+		Assert.Equal(lit.color, line(m, 0));
 		float x = m.transform.position.x;
 		Assert.True(gameHost.until(() => m.transform.position.x > x + 0.001f || (x = m.transform.position.x) < -100, 600));
 		// It went left to the wall's edge at 15, then turned back.
@@ -55,6 +59,18 @@ public class platforms_test : noEngineErrors {
 		gameHost.frames(40);
 		Assert.Equal(lit.color, line(m, 0));
 		Assert.Equal(lit.color, line(m, 15));
+	}
+
+	[Fact]
+	public void aPlatformAlongZTurnsBackFromAnObstacleInItsWay () {
+		gameHost.start(1);
+		GameObject.Find("ground").SetActive(false);
+		moving_plat_script m = platform("moving_02", new Vector3(20, -0.5f, 10), new Vector3(4, 1, 4), 36, moving_plat_script.Axis.z);
+		levelBuilder.block("rock", new Vector3(21, -0.5f, 15), new Vector3(2, 1, 2), 13);
+		float z = 10;
+		Assert.True(gameHost.until(() => m.transform.position.z < (z = Mathf.Max(z, m.transform.position.z)) - 0.001f, 600));
+		// Its front met the rock's at 14.
+		Assert.InRange(z, 12f, 12.2f);
 	}
 
 	[Fact]
