@@ -47,7 +47,7 @@ public static class levelBuilder {
 		make("confirmMenu", menu.transform, typeof(RectTransform)).SetActive(false);
 		make("eraseProgressionMenu", menu.transform, typeof(RectTransform)).SetActive(false);
 		GameObject select = make("selectLevelMenu", menu.transform, typeof(RectTransform));
-		for (int i = 1; i <= 5; i++) {
+		for (int i = 1; i <= 6; i++) {
 			make("level" + i + "Button", select.transform, typeof(RectTransform), typeof(Button));
 		}
 		select.SetActive(false);

@@ -93,11 +93,11 @@ public class Boss_projectilePrefab_script : MonoBehaviour
 
         speed = 0;
 
-        // Sinks 0.1 per frame, so falling from height 6 takes 50 frames.
+        // Sinks 0.1 per frame, so falling from height 6 takes 50 frames, fading from opaque black.
+        renderer.material.SetColor("_TintColor", Color.black);
         while (transform.position.y > 1)
         {
 
-            renderer.material.SetColor("_TintColor", Color.black);
             Color c = renderer.material.GetColor("_TintColor");
             c.a -= 0.1f;
             renderer.material.SetColor("_TintColor", c);

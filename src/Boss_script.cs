@@ -87,9 +87,8 @@ public class Boss_script : MonoBehaviour
         for (int i = 0; i < number; i++)
         {
 
-            // Integer division: 8 children give 45° steps, while 7 give 51° and leave a wider gap.
             // With no children the loop never runs.
-            float angle = 360 / number;
+            float angle = 360f / number;
              projectilesFather.GetChild(i).transform.eulerAngles = new Vector3(0, angle * i, 0);
 
 
@@ -272,7 +271,6 @@ public class Boss_script : MonoBehaviour
     void stopDashingCoroutine()
     {
         feetTrailRenderer.enabled = false;
-        coroutineIsRunning = false;
         animator.SetBool("dashing", false);
 
 
@@ -280,15 +278,19 @@ public class Boss_script : MonoBehaviour
         searchingTimer = Time.frameCount;
 
         // Leftover speed coasts down in lerpDashingSpeed. From 1 at 0.02 per frame, that takes
-        // about 40 frames.
-        if (dashingSpeed > 0.2f)
+        // about 40 frames. Only the first call after a dash starts it.
+        if (coroutineIsRunning && dashingSpeed > 0.2f)
         {
             //burn rubber
             StartCoroutine(lerpDashingSpeed());
         }
+        coroutineIsRunning = false;
 
 
-        StopCoroutine(dashingTowardsCoroutine);
+        if (dashingTowardsCoroutine != null)
+        {
+            StopCoroutine(dashingTowardsCoroutine);
+        }
     }
     
 

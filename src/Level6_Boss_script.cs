@@ -134,6 +134,8 @@ public class Level6_Boss_script : MonoBehaviour {
 			Vector3 targetDir = target - transform.position;
 			float angle = Vector3.Angle (targetDir, transform.forward);
 			frontTimerAttack=0;
+			// A push still running carries on with the new speed.
+			bool pushing = damageSpeed != 0;
 			// An angle over 90 means the hero struck from behind. The boss turns away from the
 			// sword and is pushed forward, away from it.
 			if (angle>90){
@@ -141,7 +143,7 @@ public class Level6_Boss_script : MonoBehaviour {
 				animator.Play("boss_damage");
 				looking = false;
 				damageSpeed=2.5f;
-				StartCoroutine(push());
+				if (!pushing) StartCoroutine(push());
 			} else {
 				frontAttackCount++;
 				// The third blocked hit from the front makes the boss counter-attack. The first
@@ -156,7 +158,7 @@ public class Level6_Boss_script : MonoBehaviour {
 					Vector3 lookAt=target;
 					lookAt.y=transform.position.y;
 					transform.LookAt(lookAt);
-					StartCoroutine(push());
+					if (!pushing) StartCoroutine(push());
 				}
 			}
 		}

@@ -283,8 +283,8 @@ public class menuFunction_script : MonoBehaviour {
 		if (PlayerPrefs.GetInt ("Level_4_completed") == 0) {
 			transform.GetChild (3).GetChild (4).GetComponent<UnityEngine.UI.Button> ().interactable = false;
 		}
-		if (PlayerPrefs.GetInt ("Level_4_completed") == 0) {
-			transform.GetChild (3).GetChild (4).GetComponent<UnityEngine.UI.Button> ().interactable = false;
+		if (PlayerPrefs.GetInt ("Level_5_completed") == 0) {
+			transform.GetChild (3).GetChild (5).GetComponent<UnityEngine.UI.Button> ().interactable = false;
 		}
 	}
 

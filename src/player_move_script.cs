@@ -656,6 +656,8 @@ public class player_move_script : MonoBehaviour
     /// </summary>
     void dropGrabbedObject() {
         fakeGrab.name = "fakeGrab";
+        // The ghost's mesh is the copy made at the grab; the next grab makes its own.
+        Destroy(fakeGrab.GetComponent<MeshFilter>().sharedMesh);
         fakeGrab.GetComponent<fakeGrab_script>().linkedObj = null;
         fakeGrab.GetComponent<fakeGrab_script>().father = null;
         fakeGrab.SetActive(false);
@@ -1373,10 +1375,8 @@ public class player_move_script : MonoBehaviour
                     return;
                 }
 
-                // x and y are put into x and z here, so impulse is built from height change rather
-                // than from depth.
-                Vector3 pvAnim = new Vector3(transform.position.x, 0, transform.position.y);
-                Vector3 lastPosAnim = new Vector3(lastPos.x, 0, lastPos.y);
+                Vector3 pvAnim = new Vector3(transform.position.x, 0, transform.position.z);
+                Vector3 lastPosAnim = new Vector3(lastPos.x, 0, lastPos.z);
 
                 Vector3 impulse = pvAnim - lastPosAnim;
                 bool raycastHit = false;

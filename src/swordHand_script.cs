@@ -72,7 +72,10 @@ public class swordHand_script : MonoBehaviour {
 			b = Physics.Raycast(player.transform.position,c.transform.position - player.transform.position, out hit, 10, 1 << c.gameObject.layer);
 		}
 
-		// If both casts miss, hit holds default values.
+		// If both casts miss, the sword's own place stands for the hit.
+		if(!b){
+			hit.point = transform.position;
+		}
 		shatter.transform.position = hit.point;
 		swordImpact.transform.position = hit.point;
 		swordImpactRenderer.material.SetColor("_TintColor", new Color(1,1,1,1));
