@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J8: the light beam guides the player node by node along Path.</summary>
+/// <summary>The light beam guides the player node by node along Path.</summary>
 public class beam_test : noEngineErrors {
 
 

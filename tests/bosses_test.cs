@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J11 the boss fight, J12 the level 6 boss.</summary>
+/// <summary>The boss fight and the level 6 boss.</summary>
 public class bosses_test : noEngineErrors {
 
 	static Transform chain (Transform parent, params string[] names) {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J6: B bends the bow, releasing fires an arrow that flies, trails, hits and retargets.</summary>
+/// <summary>B bends the bow, releasing fires an arrow that flies, trails, hits and retargets.</summary>
 public class bow_test : noEngineErrors {
 
 	static arrow_script arrow { get { return Object.FindObjectsOfType<arrow_script>().FirstOrDefault(); } }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J9: the camera follows, quakes, flashes, orbits at the level end, fades its sound and letterboxes.</summary>
+/// <summary>The camera follows, quakes, flashes, orbits at the level end, fades its sound and letterboxes.</summary>
 public class camera_test : noEngineErrors {
 
 	static Vector3 behind (Transform target) { return new Vector3(target.position.x, levelBuilder.cameraHeight, target.position.z - 68); }

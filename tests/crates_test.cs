@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J7: Y grabs a pushCube, pushes it along one axis and drops it; a crate off its ground topples and lands.</summary>
+/// <summary>Y grabs a pushCube, pushes it along one axis and drops it; a crate off its ground topples and lands.</summary>
 public class crates_test : noEngineErrors {
 
 	static Transform crate (Vector3 pos) {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J14: a pressed button opens its doors for its time, or for good once the beam reaches it; the door mat.</summary>
+/// <summary>A pressed button opens its doors for its time, or for good once the beam reaches it; the door mat.</summary>
 public class doors_test : noEngineErrors {
 
 	static Material red = levelBuilder.material("doorOff", new Color(1, 0, 0));

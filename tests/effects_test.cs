@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J17: the scene effects, each on a scene made for it in level 1.</summary>
+/// <summary>The scene effects, each on a scene made for it in level 1.</summary>
 public class effects_test : noEngineErrors {
 
 	static GameObject shown (string name, Vector3 pos, params System.Type[] scripts) {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J16: a fence's planks rise in sequence once the moving player comes within 35.</summary>
+/// <summary>A fence's planks rise in sequence once the moving player comes within 35.</summary>
 public class fences_test : noEngineErrors {
 
 	static Transform fence (Vector3 pos) {

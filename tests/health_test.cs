@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J10: damage lowers and shows the bar; at 0 the player dies and the death menu opens.</summary>
+/// <summary>Damage lowers and shows the bar; at 0 the player dies and the death menu opens.</summary>
 public class health_test : noEngineErrors {
 
 	static healthBar_script bar { get { return GameObject.Find("hb").GetComponent<healthBar_script>(); } }

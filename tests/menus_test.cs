@@ -5,7 +5,7 @@ using Xunit;
 // The engine stand-in is one static scene, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>J13: the menus and the saved progress.</summary>
+/// <summary>The menus and the saved progress.</summary>
 public class menus_test : noEngineErrors {
 
 

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J15: moving platforms by the prefix of their name: first, moving, movingOnStep, movingOffStep.</summary>
+/// <summary>Moving platforms by the prefix of their name: first, moving, movingOnStep, movingOffStep.</summary>
 public class platforms_test : noEngineErrors {
 
 	static Material dark = levelBuilder.material("platOff", new Color(0.2f, 0.2f, 0.2f));

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1 walk and run, J2 dash, J3 fall and land.</summary>
+/// <summary>Walk and run, dash, fall and land.</summary>
 public class player_test : noEngineErrors {
 
 

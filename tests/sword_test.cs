@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J5: X swings the sword; hits place the shatter and flash, cut bamboo and retarget on socles.</summary>
+/// <summary>X swings the sword; hits place the shatter and flash, cut bamboo and retarget on socles.</summary>
 public class sword_test : noEngineErrors {
 
 	/// <summary>Level 1 with the sword taken, the player turned to face +x.</summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J8: the camera targets that the beam switches between.</summary>
+/// <summary>The camera targets that the beam switches between.</summary>
 public class targets_test : noEngineErrors {
 
 	[Fact]

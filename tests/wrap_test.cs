@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J4: leaving the layer-29 area wraps the player to the opposite edge.</summary>
+/// <summary>Leaving the layer-29 area wraps the player to the opposite edge.</summary>
 public class wrap_test : noEngineErrors {
 
 
