@@ -175,10 +175,10 @@ public class moving_plat_script : MonoBehaviour {
 			else speed = 1;
 		}
 		else if (coll.gameObject.tag == "movingPlat" && type == PlatFormType.moving) {
-			float hetch = Mathf.Abs(transform.position.x - coll.transform.position.x);
+			float xDistance = Mathf.Abs(transform.position.x - coll.transform.position.x);
 			// Pushes the platform apart so the two centres end up 2.02 half-widths apart. For
 			// example, with box.x = 5 and centres 8 apart, it moves 10.1 - 8 = 2.1.
-			float newOffset = (box.x*2.02f)-hetch;
+			float newOffset = (box.x*2.02f)-xDistance;
 			if (transform.position.x < coll.transform.position.x) {
 				transform.position = new Vector3(transform.position.x - newOffset, transform.position.y, transform.position.z);
 			}

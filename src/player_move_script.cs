@@ -1379,22 +1379,19 @@ public class player_move_script : MonoBehaviour
                 Vector3 lastPosAnim = new Vector3(lastPos.x, 0, lastPos.z);
 
                 Vector3 impulse = pvAnim - lastPosAnim;
-                bool raycastHit = false;
                 if (rb.velocity.magnitude == 0) {
                     impulse = transform.forward;
                 }
                 impulse = impulse.normalized * 0.5f;
 
                 RaycastHit hit;
-                bool raycastHit2 = Physics.Raycast(transform.position - impulse, -Vector3.up, out hit, Mathf.Infinity, 8388864);
+                bool raycastHit = Physics.Raycast(transform.position - impulse, -Vector3.up, out hit, Mathf.Infinity, 8388864);
 
-                if (raycastHit2) {
+                if (raycastHit) {
                     // Nudges half a unit onward only if the ground behind is the block just left,
                     // so the step-down lands on the lower surface.
                     if (hit.collider == collision.collider) {
-                        Vector3 coucou = transform.position;
                         transform.position = transform.position + impulse;
-                        Vector3 coucou2 = transform.position;
                     }
                 }
                 putOnFloor();
@@ -1769,8 +1766,8 @@ public class player_move_script : MonoBehaviour
     void endLevel_reached()
     {
         Vector3 beam = lightBeam.transform.position;
-        Vector3 perso = new Vector3(beam.x, transform.position.y, beam.z);
-        transform.LookAt(perso);
+        Vector3 lookAt = new Vector3(beam.x, transform.position.y, beam.z);
+        transform.LookAt(lookAt);
         anim.Play("player_end");
         endOfLevelReached = true;
         speed = 0;

@@ -101,7 +101,7 @@ namespace UnityEngine
 					StartPending();
 					ForEachScript("FixedUpdate");
 					Time.fixedTime += Time.deltaTime;
-					Physics.Step(LiveObjects().ToList());
+					Physics.Step();
 					RunCoroutines(true);
 				}
 				StartPending();
@@ -242,16 +242,16 @@ namespace UnityEngine
 		}
 
 		static void Invoke(MonoBehaviour m, MethodInfo mi, object[] args) {
-			object r;
+			object result;
 			try {
-				r = mi.Invoke(m, args);
+				result = mi.Invoke(m, args);
 			} catch (TargetInvocationException e) {
 				// As the engine does: the script's exception is logged and the frame goes on.
 				Debug.LogException(e.InnerException);
 				return;
 			}
-			IEnumerator e2 = r as IEnumerator;
-			if (e2 != null) StartCoroutine(m, e2);
+			IEnumerator routine = result as IEnumerator;
+			if (routine != null) StartCoroutine(m, routine);
 		}
 
 		/// <summary>Calls the method on every script of an active object; a value it can't take is not passed.</summary>

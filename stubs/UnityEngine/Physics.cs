@@ -136,7 +136,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Moves bodies by their velocity, then sends enter, stay and exit messages for touching bounds.</summary>
-		internal static void Step(List<GameObject> scene) {
+		internal static void Step() {
 			float dt = Engine.step * Time.timeScale;
 			foreach (Rigidbody rb in Engine.Components<Rigidbody>())
 				if (!rb.isKinematic) rb.transform.position += rb.velocity * dt;
@@ -146,9 +146,9 @@ namespace UnityEngine
 			for (int i = 0; i < cols.Count; i++) {
 				for (int j = i + 1; j < cols.Count; j++) {
 					Collider a = cols[i], b = cols[j];
-					Rigidbody ra = a.attachedRigidbody, rbb = b.attachedRigidbody;
-					if (ra == null && rbb == null) continue;
-					if (ra != null && ra == rbb) continue;
+					Rigidbody bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+					if (bodyA == null && bodyB == null) continue;
+					if (bodyA != null && bodyA == bodyB) continue;
 					if (!Meet(a, b)) continue;
 					if (!a.bounds.Intersects(b.bounds)) continue;
 					int ia = Id(a), ib = Id(b);
